@@ -30,13 +30,6 @@ public class JobTests
 
     static int Count(string name) => Engine.Objects.Count(o => o.name == name);
 
-    static GameObject Ground()
-    {
-        var ground = Make("Ground", At(0, -0.5f, 0), "Dirt");
-        ground.AddComponent<BoxCollider>().size = At(100, 1, 100);
-        return ground;
-    }
-
     [Fact]
     public void FlashLightFadesItsLightByLightMultPerSecond()
     {
@@ -306,7 +299,7 @@ public class JobTests
     [Fact]
     public void SpecialEnemiesStartOnTheGroundOrDescendAndLand()
     {
-        Ground();
+        Make("Ground", At(0, -0.5f, 0), "Dirt").AddComponent<BoxCollider>().size = At(100, 1, 100);
         var soldier = Special(Type.Soldier, At(-5, 0, 0));
         var diver = Special(Type.SkyDiver, At(0, 3, 0));
         var helicopter = Make("Helicopter", At(5, 3, 0));
@@ -316,7 +309,7 @@ public class JobTests
         AssertOnGround(soldier, true);
         Assert.True(soldier._enemy.enabled);
         Assert.False(soldier.parachuteAnim.gameObject.activeSelf);
-        Assert.Equal((float)Type.SkyDiver, diver.anim.GetFloat("SoldierType"));
+        Assert.Equal(1, diver.anim.GetFloat("SoldierType"));
         AssertOnGround(diver, false);
         Assert.False(diver._enemy.enabled);
         Assert.True(diver.parachuteAnim.gameObject.activeSelf);
