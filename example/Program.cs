@@ -54,7 +54,7 @@ static class Program
         ai.life = new KS_AIController.Life { health = 100, currentHealth = 100, healthBar = healthBar.AddComponent<Image>(), ragdoll = ragdoll };
 
         var muzzle = Make("Muzzle light", new Vector3(0, 1, 1), ai.spawnPoint).AddComponent<Light>();
-        muzzle.intensity = 10;
+        muzzle.intensity = 12;
         muzzle.gameObject.AddComponent<FlashLight>().LightMult = 1;
 
         var diver = Make("Sky diver", new Vector3(15, 12, 15));
