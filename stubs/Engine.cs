@@ -234,8 +234,8 @@ namespace UnityEngine
     public class Transform : Component
     {
         Transform parentTransform;
-        public Vector3 localPosition;
-        public Quaternion localRotation = Quaternion.identity;
+        Vector3 localPosition;
+        Quaternion localRotation = Quaternion.identity;
 
         /// <summary>Setting the parent keeps the world position and rotation.</summary>
         public Transform parent
