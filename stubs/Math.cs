@@ -61,6 +61,8 @@ namespace UnityEngine
             return v + t * q.w + Vector3.Cross(axis, t);
         }
 
+        static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+
         internal static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
         /// <summary>Turns toward forward by yaw, then pitch; no roll.</summary>
@@ -74,10 +76,10 @@ namespace UnityEngine
         /// <summary>Turns from toward to by at most maxDegreesDelta degrees, along the shortest arc.</summary>
         public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
         {
-            float length = (float)Math.Sqrt(to.x * to.x + to.y * to.y + to.z * to.z + to.w * to.w);
-            float sign = from.x * to.x + from.y * to.y + from.z * to.z + from.w * to.w < 0 ? -length : length;
+            float length = (float)Math.Sqrt(Dot(to, to));
+            float sign = Dot(from, to) < 0 ? -length : length;
             to = new Quaternion(to.x / sign, to.y / sign, to.z / sign, to.w / sign);
-            double half = Math.Acos(Math.Min(from.x * to.x + from.y * to.y + from.z * to.z + from.w * to.w, 1));
+            double half = Math.Acos(Math.Min(Dot(from, to), 1));
             double step = maxDegreesDelta * Math.PI / 360;
             if (half <= step)
                 return to;
