@@ -19,7 +19,7 @@ public class HitPoint : MonoBehaviour
 
     void OnTriggerEnter(Collider Coll)
     {
-        if (!canAllowAlert)
+        if (canAllowAlert)
             canAlertOthers = true;
 
         if (canDetectPlayer && Coll.tag == "Player")

@@ -62,6 +62,8 @@ namespace UnityEngine
         public AudioClip clip;
 
         public void PlayOneShot(AudioClip clip) { }
+
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
     }
 
     public class LineRenderer : Component

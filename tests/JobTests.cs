@@ -158,6 +158,8 @@ public class JobTests
         ai.aimingSpeed = 90;
         ai.fireRate = 0.5f;
         ai.reloadTime = 1;
+        Engine.Run(0.5f);
+        player.transform.position = At(10, 1, 22);
 
         var shots = new List<float>();
         while (shots.Count < 4 && Time.time < 10)
@@ -177,6 +179,11 @@ public class JobTests
         Assert.InRange(shots[3] - shots[2], 1, 1.1f);
         Engine.Run(0.1f);
         Assert.All(Engine.Objects.Where(o => o.name == "Bullet(Clone)"), b => Assert.False(b.activeSelf));
+
+        // A player who steps back within targetRange is chased again once the unit aims.
+        player.transform.position = At(10, 1, 35);
+        Engine.Run(4);
+        Assert.InRange(Vector3.Distance(ai.transform.position, player.transform.position), 10, 10.6f);
     }
 
     [Fact]
@@ -196,6 +203,13 @@ public class JobTests
 
         Assert.Equal(new[] { 1, 2, 0, 1 }, visits);
         Assert.Equal(State.PETROLING, ai.state);
+
+        // A chase that loses the player returns to patrol, though the patrol point is within chaseStopDist.
+        var chaser = Soldier(At(0, 1, 0), Player(At(0, 1, 50)), State.CHASE);
+        chaser.targetRange = 20;
+        chaser.currentPoint = 1;
+        Engine.Run(0.1f);
+        Assert.Equal(State.PETROLING, chaser.state);
     }
 
     static GameObject Mover(string name, string tag, Vector3 position, Vector3 velocity)
@@ -223,13 +237,17 @@ public class JobTests
     }
 
     [Fact]
-    public void HitPointDetectsThePlayerThenAlertsNPCsThatEnter()
+    public void HitPointDetectsThePlayerThenAlertsNPCsThatEnterWhenAllowed()
     {
         var ship = Make("Ship", Vector3.zero).AddComponent<ShipEnemy>();
-        Zone(ship).doDetect(5, true, false);
+        Zone(ship).doDetect(5, true, true);
         var early = NPC("Early NPC", At(-10, 0, 0), At(10, 0, 0));
         Mover("Player", "Player", At(0, 0, 12), At(0, 0, -10));
         var late = NPC("Late NPC", At(0, 0, -20), At(0, 0, 10));
+        var quiet = Make("Quiet ship", At(50, 0, 0)).AddComponent<ShipEnemy>();
+        Zone(quiet).doDetect(5, true, false);
+        Mover("Player", "Player", At(50, 0, 12), At(0, 0, -10));
+        var unalerted = NPC("Unalerted NPC", At(50, 0, -20), At(0, 0, 10));
 
         Engine.Run(0.5f);
         Assert.False(ship.statusAlert());
@@ -239,6 +257,8 @@ public class JobTests
         Assert.False(late.statusAlert());
         Engine.Run(0.6f);
         Assert.True(late.statusAlert());
+        Assert.True(quiet.statusAlert());
+        Assert.False(unalerted.statusAlert());
     }
 
     [Fact]

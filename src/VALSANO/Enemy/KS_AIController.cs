@@ -194,10 +194,12 @@ namespace VALSANO.Enemy
 
         void Chase()
         {
+            // The destination follows the player, so remainingDistance below is measured to it.
+            agent.SetDestination(player.transform.position);
+
             #region Petroling
 
-            // Leaving range returns to the current patrol point, but the stop check below still
-            // runs in this same step.
+            // Leaving range returns to the current patrol point and skips the stop check below.
             if (getPlayerDistance() > targetRange)
             {
                 state = State.PETROLING;
@@ -208,10 +210,9 @@ namespace VALSANO.Enemy
 
             #endregion
 
-            // remainingDistance is measured to the destination last set, which Chase does not
-            // refresh. Within chaseStopDist plus stoppingDistance the unit halts and aims, e.g. 10
-            // + 0.5 = 10.5.
-            if (agent.enabled && (agent.remainingDistance < (chaseStopDist + agentStoppingDistance)))
+            // Within chaseStopDist plus stoppingDistance the unit halts and aims, e.g. 10 + 0.5 =
+            // 10.5.
+            else if (agent.enabled && (agent.remainingDistance < (chaseStopDist + agentStoppingDistance)))
             {
                 agent.Stop();
                 agent.speed = 0;
@@ -245,8 +246,8 @@ namespace VALSANO.Enemy
 
         void Aiming()
         {
-            // Outside the stop band the chase resumes; otherwise the next frame fires.
-            if (agent.enabled && (agent.remainingDistance > (chaseStopDist + agentStoppingDistance)))
+            // With the player outside the stop band the chase resumes; otherwise the next frame fires.
+            if (agent.enabled && (getPlayerDistance() > (chaseStopDist + agentStoppingDistance)))
             {
                 agent.Resume();
                 agent.speed = chaseSpeed;
@@ -359,6 +360,9 @@ namespace VALSANO.Enemy
             {
                 life.isDead = true;
                 audioSource.clip = life.deadSound;
+                // Played at this spot, as the object and its AudioSource are destroyed below.
+                if (life.deadSound != null)
+                    AudioSource.PlayClipAtPoint(life.deadSound, transform.position);
                 GameObject ragdoll = Instantiate(life.ragdoll, gameObject.transform.position, gameObject.transform.rotation) as GameObject;
                 // The spawned ragdoll is removed 8 seconds later.
                 Destroy(ragdoll, 8);
