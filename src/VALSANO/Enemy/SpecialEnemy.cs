@@ -78,7 +78,7 @@ namespace VALSANO.Enemy
             audioSouce = gameObject.GetComponent<AudioSource>();
             // Sends the enum's underlying value to the Animator, so the enum order must match the
             // SoldierType values the controller expects.
-            anim.SetFloat("SoldierType", float.Parse(type.GetHashCode().ToString()));
+            anim.SetFloat("SoldierType", (int)type);
             ShowRifle("Back");
 
         }
@@ -134,7 +134,7 @@ namespace VALSANO.Enemy
             if (gameObject.GetComponent<Rigidbody>())
                 Destroy(gameObject.GetComponent<Rigidbody>());
 
-            if (agent && agent)
+            if (agent)
             {
                 agent.enabled = true;
                 _enemy.enabled = true;
