@@ -50,13 +50,13 @@ namespace VALSANO.Enemy
         public GameObject bullet;
         public Transform spawnPoint;
         public float fireRate = 1f;
-        private float fireRatevalue;
+        private float nextFireTime;
         public float ammoSize = 3f;
         public int currentAmmo;
         public AudioClip fireSound;
 
         [Header("-----------------RELOAD-----------------")]
-        private float _reloadTime;
+        private float reloadEndTime;
         public float reloadTime;
 
         [Header("--------Power-------")]
@@ -266,9 +266,8 @@ namespace VALSANO.Enemy
 
         void Fire()
         {
-            // fireRatevalue is the earliest time of the next shot, e.g. a shot at 10 s with
-            // fireRate 1 blocks until after 11 s.
-            if (Time.time > fireRatevalue)
+            // A shot at 10 s with fireRate 1 blocks the next one until after 11 s.
+            if (Time.time > nextFireTime)
             {
                 Ray ray = new Ray(spawnPoint.transform.position, spawnPoint.transform.forward);
                 RaycastHit hit;
@@ -289,12 +288,11 @@ namespace VALSANO.Enemy
                         // currentAmmo counts shots fired, not rounds left; at ammoSize (3 by
                         // default) it resets to 0 and the unit reloads.
                         currentAmmo = currentAmmo + 1;
-                        fireRatevalue = Time.time + fireRate;
+                        nextFireTime = Time.time + fireRate;
                         if (currentAmmo >= ammoSize)
                         {
                             state = State.RELOAD;
-                            // Absolute time at which the reload ends.
-                            _reloadTime = Time.time + reloadTime;
+                            reloadEndTime = Time.time + reloadTime;
                             ReloadAnimation();
                             currentAmmo = 0;
                         }
@@ -328,7 +326,7 @@ namespace VALSANO.Enemy
 
             // After the reload the unit aims again. Before that, a player beyond targetRange +
             // chaseStopDist (e.g. 20 + 10 = 30) sends it back to patrol.
-            if (Time.time > _reloadTime)
+            if (Time.time > reloadEndTime)
             {
                 state = State.AIMING;
             }

@@ -27,7 +27,7 @@ namespace VALSANO.Enemy
         public NavMeshAgent agent;
         [HideInInspector]
         public Animator anim;
-        AudioSource audioSouce;
+        AudioSource audioSource;
         #endregion
 
         #region Sky Divers
@@ -75,7 +75,7 @@ namespace VALSANO.Enemy
             _enemy = gameObject.GetComponent<ShipEnemy>();
             agent = gameObject.GetComponent<NavMeshAgent>();
             anim = gameObject.GetComponent<Animator>();
-            audioSouce = gameObject.GetComponent<AudioSource>();
+            audioSource = gameObject.GetComponent<AudioSource>();
             // Sends the enum's underlying value to the Animator, so the enum order must match the
             // SoldierType values the controller expects.
             anim.SetFloat("SoldierType", (int)type);
@@ -203,7 +203,7 @@ namespace VALSANO.Enemy
         /// The agent starts at once, but ShipEnemy is enabled and the rope hidden only after one
         /// second.
         /// </summary>
-        IEnumerator CommadoOnGround()
+        IEnumerator CommandoOnGround()
         {
 
             isGroundChecking = false;
@@ -227,7 +227,7 @@ namespace VALSANO.Enemy
             }
 
             ropeLine.gameObject.SetActive(false);
-            StopCoroutine(CommadoOnGround());
+            StopCoroutine(CommandoOnGround());
         }
 
         void CommandoFalling()
@@ -262,7 +262,7 @@ namespace VALSANO.Enemy
                         SkyDiverOnGround();
 
                     else if (type.Equals(Type.Commando))
-                        StartCoroutine(CommadoOnGround());
+                        StartCoroutine(CommandoOnGround());
 
 
                     print("Ground");
